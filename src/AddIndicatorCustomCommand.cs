@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Input;
 
 using DevExpress.Xpf.Charts;
-using DevExpress.Xpf.Editors.Popups;
-using DevExpress.Xpf.Docking.VisualElements;
 
 namespace SolriLia
 {

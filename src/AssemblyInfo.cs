@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows;
 
@@ -14,6 +15,7 @@ using System.Windows;
 // Setting ComVisible to false makes the types in this assembly not visible to COM components.
 // If you need to access a type in this assembly from COM, set the ComVisible attribute to true on that type.
 [assembly: ComVisible(false)]
+[assembly: InternalsVisibleTo("SolriLia.Tests")]
 
 // The following GUID is for the ID of the typelib if this project is exposed to COM.
 [assembly: Guid("5a26d9c0-6a5a-4218-a2da-230c491c8be6")]

@@ -1,9 +1,7 @@
-using EvleriaPlugin;
+using NorenPlugin;
 using System;
 
 using System.Windows.Media;
-using DevExpress.Xpf.Core.Commands;
-using DevExpress.Xpf.Core;
 
 namespace SolriLia
 {
@@ -46,7 +44,7 @@ namespace SolriLia
                 this.Volume = (long)num;
             long result;
             if (long.TryParse(item.ssboe, out result))
-                this.Date = EvleriaChartUtils.GetDate(result);
+                this.Date = NorenChartUtils.GetDate(result);
             this.UpdateVolumeColor();
         }
 
@@ -80,7 +78,7 @@ namespace SolriLia
             // Uses the per-bar volume, not the cumulative total, so each volume bar reflects only
             // its own interval.
             this.Volume = timepriceParams.DifferentialVolume;
-            this.Date = EvleriaChartUtils.GetDate((long)timepriceParams.EvleriaTimeStamp);
+            this.Date = NorenChartUtils.GetDate((long)timepriceParams.EvleriaTimeStamp);
             // Must run after Open and Close are set, because the colour is derived from them.
             this.UpdateVolumeColor();
         }

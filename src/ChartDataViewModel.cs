@@ -5,7 +5,7 @@ using System.Windows;
 using DevExpress.Xpf.Charts;
 using System.ComponentModel;
 using System.Collections.Generic;
-using EvleriaPlugin;
+using NorenPlugin;
 using OmsProtos;
 using System.Windows.Threading;
 using System.Linq;
@@ -16,7 +16,7 @@ using System.Windows.Media;
 namespace SolriLia
 {
     //This class provides access to the ChartData class properties. The ChartData class stores date, open, high, low, close, and volume data for each business period. To display data on the diagram, the chart needs an array of such structures.
-    public partial class ChartDataViewModel : ViewModelBase
+    public partial class ChartDataViewModel : ObservableObject
     {
         readonly AddIndicatorCustomCommand addIndicatorCommand;
         ChartControl currentChart;
@@ -482,6 +482,20 @@ namespace SolriLia
         }
 
         /// <summary>
+        /// Shows the newest bar above the chart: the pattern's A is its date, OV, HV, LV and CV its
+        /// open, high, low and close. Nothing changes while there is no bar.
+        /// </summary>
+        void UpdateCrosshairText()
+        {
+            ChartData lastPoint = ChartDataSource.FirstOrDefault();
+            if (lastPoint == null)
+                return;
+            string format = pattern.Replace("{A:", "{0:").Replace("{OV:", "{1:").Replace("{HV:", "{2:").Replace("{LV:", "{3:").Replace("{CV:", "{4:");
+            CrosshairCurrentFinancialText = string.Format(format, lastPoint.Date, lastPoint.Open, lastPoint.High, lastPoint.Low, lastPoint.Close);
+            CrosshairCurrentVolumeText = "  V" + lastPoint.Volume + "  ";
+        }
+
+        /// <summary>
         /// The range flag is reset and then applied again, so every history load re-centres the
         /// view on the newest bar.
         /// </summary>
@@ -530,7 +544,7 @@ namespace SolriLia
                             try
                             {
                                 string msg = string.Format("Response Recieved for Get Chart Info : Exch : {0}, Trading Symbol : {1}, Total Data Received : {2}", sym[0], sym[2], OneDayChart.Count);
-                                SolriLiatores.evleriaApi.Evleria_AddToLog(msg, "REQUEST");
+                                SolriLiatores.norenApi.Noren_AddToLog(msg, "REQUEST");
                             }
                             catch (Exception)
                             { }
@@ -564,7 +578,7 @@ namespace SolriLia
                         try
                         {
                             string msg = string.Format("Response Recieved for Get Chart Info : Exch : {0}, Trading Symbol : {1}, Total Data Received : {2}", sym[0], sym[2], OneMinChart.Count);
-                            SolriLiatores.evleriaApi.Evleria_AddToLog(msg, "REQUEST");
+                            SolriLiatores.norenApi.Noren_AddToLog(msg, "REQUEST");
                         }
                         catch
                         { }

@@ -1,17 +1,15 @@
 using System;
 using System.ComponentModel.Composition;
-using EvleriaPlugin;
+using NorenPlugin;
 using System.Windows.Markup;
 using System.Windows.Controls;
 using DevExpress.Xpf.Charts;
 using System.Xaml;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using SolriLia.SolriLia.Theming.Helpers;
 using ProtoBuf;
 using OmsProtos;
 using System.Collections.Generic;
-using EvleriaPlugin;
 using System.Windows.Threading;
 using System.Collections;
 namespace SolriLia
@@ -57,7 +55,7 @@ namespace SolriLia
         public object GetPlugger()
         {
             SolriLiatores.winSettings = settingsWin;
-            SolriLiatores.evleriaApi = GetEvleriaApi;
+            SolriLiatores.norenApi = GetNorenApi;
             SolriLiatores.uftActions = uftActions;
             settingsWin.viewmodel.LoadSettings();
             return GetNewChartInstance(); 
@@ -130,7 +128,7 @@ namespace SolriLia
 
         public string PluginBuildNum { get; set; } = "20221125";
 
-        public IEvleriaApi GetEvleriaApi { get; set; } = null;
+        public INorenApi GetNorenApi { get; set; } = null;
         public IOrderApi GetOrderApi { get; set; } = null;
         public IReqApi GetRequestApi { get; set; } = null;
         public bool HideInRibbon { get; set; } = false;

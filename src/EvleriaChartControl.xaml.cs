@@ -1,7 +1,6 @@
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Charts;
-using DevExpress.Xpf.LayoutControl;
-using EvleriaPlugin;
+using NorenPlugin;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

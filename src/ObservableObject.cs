@@ -18,6 +18,7 @@ namespace SolriLia
                 PropertyChanged(this, eventArgs);
             }
         }
+        protected void OnPropertyChanged(string propertyName) => OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
         protected void OnPropertyChanged(PropertyChangedEventArgs eventArgs)
         {
             // Copying the handler to a local keeps it from turning null if the last subscriber

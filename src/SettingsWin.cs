@@ -3,9 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 
 using System.ComponentModel.Composition;
-using DevExpress.Xpf.Docking.VisualElements;
-using DevExpress.Xpf.Editors;
-using DevExpress.Xpf.Docking;
 using UFTrader.CustomControls;
 using NorenPlugin;
 

@@ -5,10 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Input;
-using DevExpress.Xpf.Charts;
-using DevExpress.Data.Filtering;
-using DevExpress.Xpf.Docking.VisualElements;
-using DevExpress.Xpf.Grid;
 using System.Xml.Linq;
 
 namespace SolriLia

@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using EvleriaPlugin;
+using NorenPlugin;
 
 namespace SolriLia
 {
@@ -32,7 +32,7 @@ namespace SolriLia
         {
             try
             {
-                DateTime dt = EvleriaChartUtils.GetDate((long)timepriceParams.EvleriaTimeStamp);
+                DateTime dt = NorenChartUtils.GetDate((long)timepriceParams.EvleriaTimeStamp);
                 // Splits the culture-formatted date/time on whitespace. Index 0 becomes Date and
                 // index 1 becomes Time, so the split depends on the current culture's
                 // DateTime.ToString layout.

@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using EvleriaPlugin;
+using NorenPlugin;
 
 namespace SolriLia
 {
@@ -15,7 +15,7 @@ namespace SolriLia
     /// Loads VWAP bars for the selected scrip from today's midnight. A timer then requests newer
     /// bars every minute at the interval last sent.
     /// </summary>
-    public class VWapViewModel : ViewModelBase
+    public class VWapViewModel : ObservableObject
     {
         public VWapViewModel()
         {
@@ -317,7 +317,7 @@ namespace SolriLia
                             var arr = Symbol.Split('|');
                             string _msg = string.Format("Response Recieved for Get VWap Info : Exch : {0}, Trading Symbol : {1}, Total Data Recieved : {2}", arr[0], arr[2],
                                 OneMinVWapList.Count);
-                            SolriLiatores.evleriaApi.Evleria_AddToLog(_msg, "REQUEST");
+                            SolriLiatores.norenApi.Noren_AddToLog(_msg, "REQUEST");
                         }
                     }
                     catch { }
