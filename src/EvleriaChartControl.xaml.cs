@@ -72,5 +72,10 @@ namespace SolriLia
             chartDataViewModel?.StockChartViewLoaded(chartControl);
         }
 
+        private void ChartControl_CustomDrawCrosshair(object sender, CustomDrawCrosshairEventArgs e)
+        {
+            chartDataViewModel?.CustomDrawCrosshair(e);
+        }
+
     }
 }
