@@ -120,7 +120,7 @@ namespace NorenPlugin
             XElement layout = doc.Root.Element(LayoutName);
             if (layout == null)
                 return;
-            foreach (XElement column in layout.Elements("Column"))
+            foreach (XElement column in layout.Elements("Column").OrderBy(c => (int)c.Attribute("DisplayIndex")))
             {
                 DataGridColumn target = Columns[(int)column.Attribute("Index")];
                 target.DisplayIndex = (int)column.Attribute("DisplayIndex");
