@@ -1,7 +1,8 @@
-// Stand-in for the commercial chart control. It stands in for a renderer: it draws nothing, but
-// it keeps what the plug-ins hand it (diagram, panes, series and their data, indicators, legends,
-// visual range) and gives back hit tests and crosshair events from that data. Series points are
-// taken as laid out oldest to newest, evenly across the control's width.
+// Stand-in for the commercial chart control. It stands in for a renderer: it draws nothing but
+// its background, which takes the mouse, and it keeps what the plug-ins hand it (diagram, panes,
+// series and their data, indicators, legends, visual range) and gives back hit tests and
+// crosshair events from that data. Series points are taken as laid out oldest to newest, evenly
+// across the control's width.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,6 +28,7 @@ namespace DevExpress.Xpf.Charts
     {
         public ChartControl()
         {
+            Background = Brushes.Transparent;
             Legends.Add(new Legend());
             Commands = new ChartCommands(this);
         }
@@ -69,6 +71,15 @@ namespace DevExpress.Xpf.Charts
                 return new ChartHitInfo();
             int fromLeft = (int)(point.X / ActualWidth * points.Count);
             return new ChartHitInfo { InSeriesPoint = true, SeriesPoint = points[points.Count - 1 - fromLeft] };
+        }
+
+        /// <summary>
+        /// ContentControl's template draws no background, so it is drawn here: the whole area
+        /// then takes the mouse, as the real control's does.
+        /// </summary>
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            drawingContext.DrawRectangle(Background, null, new Rect(RenderSize));
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
