@@ -1,5 +1,6 @@
 using NorenPlugin;
 using System;
+using System.Globalization;
 
 using System.Windows.Media;
 
@@ -22,25 +23,26 @@ namespace SolriLia
         }
 
         /// <summary>
-        /// Each field is parsed independently. Unparsable text leaves that value at 0 or the
-        /// default date, so the bar may be partial.
+        /// Each field is parsed independently, with the server's dot as the decimal separator
+        /// whatever the regional settings. Unparsable text leaves that value at 0 or the default
+        /// date, so the bar may be partial.
         /// </summary>
         public ChartData(ChartDataItem item)
         {
             double num;
-            if (double.TryParse(item.into, out num))
+            if (double.TryParse(item.into, NumberStyles.Float, CultureInfo.InvariantCulture, out num))
                 this.Open = num;
-            if (double.TryParse(item.inth, out num))
+            if (double.TryParse(item.inth, NumberStyles.Float, CultureInfo.InvariantCulture, out num))
                 this.High = num;
-            if (double.TryParse(item.intl, out num))
+            if (double.TryParse(item.intl, NumberStyles.Float, CultureInfo.InvariantCulture, out num))
                 this.Low = num;
-            if (double.TryParse(item.intc, out num))
+            if (double.TryParse(item.intc, NumberStyles.Float, CultureInfo.InvariantCulture, out num))
             {
                 // Price mirrors Close, so line series and candle series share the same point.
                 this.Close = num;
                 this.Price = num;
             }
-            if (double.TryParse(item.intv, out num))
+            if (double.TryParse(item.intv, NumberStyles.Float, CultureInfo.InvariantCulture, out num))
                 this.Volume = (long)num;
             long result;
             if (long.TryParse(item.ssboe, out result))

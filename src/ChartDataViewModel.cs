@@ -77,6 +77,9 @@ namespace SolriLia
                     // first two parts identify the watch.
                     string[] sym = symbol.Split('|');
                     SolriLiatores.uftActions.RemoveWatchFromPlugin(OnWatchUpdate, sym[0], sym[1], GetHashCode());
+                    // A history response that arrives after this finds no symbol and starts no
+                    // watch.
+                    symbol = null;
                 }
             }
             catch (Exception ex)
@@ -113,12 +116,13 @@ namespace SolriLia
         List<string> EodDateList = new List<string>();
 
         /// <summary>
-        /// SetSymbol switches the view model to a new instrument. The timer is stopped first so
-        /// that no one-minute fetch for the old symbol lands in the lists while they are being
-        /// cleared.
+        /// SetSymbol switches the view model to a new instrument. The old instrument's live watch
+        /// is removed and the timer is stopped first so that no tick or one-minute fetch for the
+        /// old symbol lands in the lists while they are being cleared.
         /// </summary>
         public void SetSymbol(string symb)
         {
+            OnClose(null);
             if (ChartUpdateTimer != null)
             {
                 ChartUpdateTimer.Stop();
@@ -136,11 +140,12 @@ namespace SolriLia
             symbol = symb;
             try
             {
-                // The expected format is exchange|token|trading symbol. If there are fewer than
-                // three parts, the exception is swallowed and history is still requested with
-                // whatever fields were set before the failure.
+                // The expected format is exchange|token|trading symbol, the last part being shown
+                // as the trading symbol. If there are fewer than two parts, the exception is
+                // swallowed and history is still requested with whatever fields were set before
+                // the failure.
                 string[] symbols = symb.Split('|');
-                selectedSymb = symbols[0] + "  " + symbols[2];
+                selectedSymb = symbols[0] + "  " + symbols[symbols.Length - 1];
                 Exchange = symbols[0];
                 Token = symbols[1];
 
@@ -149,14 +154,17 @@ namespace SolriLia
             catch { }
             UpdateBindingData();
             ChartUpdateTimer.Start();
+            TimerRunning = true;
         }
 
         /// <summary>
         /// Each tick asks for bars newer than the latest candle. tempListdata is cleared first so
-        /// that leftovers from a response that never finished are not inserted.
+        /// that leftovers from a response that never finished are not inserted; their timestamps
+        /// leave DatesList, so the new request can bring them again.
         /// </summary>
         private void ChartUpdateTimer_Tick(object sender, EventArgs e)
         {
+            DatesList.RemoveAll(d => tempListdata.Exists(itm => itm.Date == NorenChartUtils.GetDate(long.Parse(d))));
             tempListdata.Clear();
             SendGetVwapRequest(symbol, true);
         }
@@ -543,7 +551,7 @@ namespace SolriLia
                             TimerRunning = true;
                             try
                             {
-                                string msg = string.Format("Response Recieved for Get Chart Info : Exch : {0}, Trading Symbol : {1}, Total Data Received : {2}", sym[0], sym[2], OneDayChart.Count);
+                                string msg = string.Format("Response Recieved for Get Chart Info : Exch : {0}, Trading Symbol : {1}, Total Data Received : {2}", sym[0], sym[sym.Length - 1], OneDayChart.Count);
                                 SolriLiatores.norenApi.Noren_AddToLog(msg, "REQUEST");
                             }
                             catch (Exception)
@@ -577,7 +585,7 @@ namespace SolriLia
                         TimerRunning = true;
                         try
                         {
-                            string msg = string.Format("Response Recieved for Get Chart Info : Exch : {0}, Trading Symbol : {1}, Total Data Received : {2}", sym[0], sym[2], OneMinChart.Count);
+                            string msg = string.Format("Response Recieved for Get Chart Info : Exch : {0}, Trading Symbol : {1}, Total Data Received : {2}", sym[0], sym[sym.Length - 1], OneMinChart.Count);
                             SolriLiatores.norenApi.Noren_AddToLog(msg, "REQUEST");
                         }
                         catch
@@ -607,8 +615,7 @@ namespace SolriLia
 
         /// <summary>
         /// The reply to the one-minute fetch is collected in tempListdata. The list is reversed at
-        /// the end, and the loop's break means only its first item after reversing is inserted at
-        /// index 0.
+        /// the end and each item is inserted at index 0, so the new bars go in newest first.
         /// </summary>
         public void OnGetVwapTpHistoryforSub(ProtoBuf.IExtensible Response, bool IsEndofResp, byte[] EchoBack, byte[] Payload)
         {
@@ -625,9 +632,8 @@ namespace SolriLia
                         {
                             OneMinChart.Add(itm);
                             InsertToList(itm);
-                            tempListdata.Clear();
-                            break;
                         }
+                        tempListdata.Clear();
                     }
                     else
                     {
@@ -684,7 +690,9 @@ namespace SolriLia
                     chartDuration *= 60;
                 if (IsSubscribe)
                 {
-                    if (ChartDataSource != null && ChartDataSource.Count > 0)
+                    // Daily bars come from the end-of-day request only, so the daily chart takes
+                    // no one-minute fetch.
+                    if (ChartDataSource != null && ChartDataSource.Count > 0 && SelectedInterval.MeasureUnit != DateTimeMeasureUnit.Day)
                     {
                         var dtDate = ChartDataSource.FirstOrDefault().Date;
                         // Adding one minute keeps the newest bar already shown out of the request.

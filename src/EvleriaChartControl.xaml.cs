@@ -46,9 +46,9 @@ namespace SolriLia
                     param.Add("Symbol", symbol);
                     param.Add("Price", cd.Price);
 
-                    // Sell only when ClickCount is 1 and Ctrl is the sole modifier held; any other
-                    // count or modifier combination gives a buy.
-                    if(e.ClickCount == 1 && Keyboard.Modifiers == ModifierKeys.Control)
+                    // Sell only on a double-click with Ctrl as the sole modifier held; any other
+                    // modifier combination gives a buy.
+                    if(e.ClickCount >= 2 && Keyboard.Modifiers == ModifierKeys.Control)
                         param.Add("IsBuy", false);
                     else
                         param.Add("IsBuy", true);

@@ -81,8 +81,9 @@ namespace SolriLia
         }
 
         /// <summary>
-        /// Divides the raw price by precision times multiplier and rounds the result. Without scrip
-        /// info, 12345 becomes 123.45. Zero returns early, before any division.
+        /// Divides the raw price by ten to the precision times multiplier and rounds the result to
+        /// the precision's digits. Without scrip info, 12345 becomes 123.45. Zero returns early,
+        /// before any division.
         /// </summary>
         public static double ConvertPaisaToRupees(long lPrice, OmsProtos.Scripupdate scripInfo)
         {
@@ -93,7 +94,7 @@ namespace SolriLia
             if (lPrice == 0) return 0;
             if (null != scripInfo)
             {
-                dPrecision = scripInfo.PricePrecision;
+                dPrecision = Math.Pow(10, scripInfo.PricePrecision);
                 dMulipier = scripInfo.Multiplier;
                 double dPriceMultipler = scripInfo.PriceMultiplier;
 

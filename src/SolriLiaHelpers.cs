@@ -11,8 +11,8 @@ namespace SolriLia
     {
         /// <summary>
         /// Symb is split on '|'. Part 0 is sent as the exchange and part 1 as the next key, and
-        /// part 2 shows in the log as the trading symbol. Returns false on an empty symbol, fewer
-        /// than two parts, or any exception.
+        /// the last part shows in the log as the trading symbol. Returns false on an empty symbol,
+        /// fewer than two parts, or any exception.
         /// </summary>
         public static bool SendGetVwapTpHistory(string Symb, OnResponse onResponseFunc, int Interval, bool Ischart = true, bool IsSubscribe = false, string startDate = "")
         {
@@ -66,11 +66,11 @@ namespace SolriLia
                     barrinput = System.Text.Encoding.ASCII.GetBytes("FALSE");
                     if (Ischart)
                     {
-                        strLogMsg = string.Format("Get Chart Info Exch : {0} , Trading Symbol : {1} ,Interval In Minutes : {2}", arrToken[0], arrToken[2], Interval);
+                        strLogMsg = string.Format("Get Chart Info Exch : {0} , Trading Symbol : {1} ,Interval In Minutes : {2}", arrToken[0], arrToken[arrToken.Length - 1], Interval);
                     }
                     else
                     {
-                        strLogMsg = string.Format("Get Vwap Info Exch : {0} , Trading Symbol : {1} ,Interval In Minutes: {2}", arrToken[0], arrToken[2], Interval);
+                        strLogMsg = string.Format("Get Vwap Info Exch : {0} , Trading Symbol : {1} ,Interval In Minutes: {2}", arrToken[0], arrToken[arrToken.Length - 1], Interval);
                     }
                 }
 
@@ -107,14 +107,15 @@ namespace SolriLia
 
             byte[] barrecho = strEchBack != null ? System.Text.Encoding.ASCII.GetBytes(strEchBack) : null;
             SolriLiatores.norenApi.NorenApi_RegisterRequest("smGtInf", new NorenApiResponse<Scripdetails>(onResponseFunc), SolriLiatores.norenApi.GetRequestEndPoint());
-            SolriLiatores.norenApi.NorenApi_SendRequest(strLogMsg, SolriLiatores.norenApi.GetRequestEndPoint(), "smGtInf", barr, null);
+            SolriLiatores.norenApi.NorenApi_SendRequest(strLogMsg, SolriLiatores.norenApi.GetRequestEndPoint(), "smGtInf", barr, barrecho);
 
         }
 
         /// <summary>
-        /// End-of-day history goes over the web endpoint. sym is "exchange:tradingsymbol" and to is
-        /// the current time. from is the settings EOD date, or startDate when that date converts to
-        /// 0. With no EOD date selected, from is left unset.
+        /// End-of-day history goes over the web endpoint. sym is "exchange:tradingsymbol", the
+        /// trading symbol being the last part of Symb, and to is the current time. from is the
+        /// settings EOD date, or startDate when that date converts to 0. With no EOD date
+        /// selected, from is left unset.
         /// </summary>
         public static bool SendGetRestTpHistory(string Symb, OnRestApiResponseList onResponseFunc, bool Ischart = true, bool IsSubscribe = false,string startDate="")
         {
@@ -126,7 +127,7 @@ namespace SolriLia
                     return false;
 
                 ChartApi chartapi = new ChartApi();
-                chartapi.sym = arrToken[0] + ":" + arrToken[2];
+                chartapi.sym = arrToken[0] + ":" + arrToken[arrToken.Length - 1];
                 if (!string.IsNullOrEmpty(SolriLiatores.winSettings.viewmodel.DateSelectedEOD))
                 {
                     long unixTimeCd = ((DateTimeOffset)Convert.ToDateTime(SolriLiatores.winSettings.viewmodel.DateSelectedEOD)).ToUnixTimeSeconds();
@@ -137,7 +138,7 @@ namespace SolriLia
                 }
                 chartapi.to = unixTime.ToString();
 
-                string strLogMsg = string.Format("Request sent for Get Chart Info Exch : {0} , Trading Symbol : {1}, Interval : 1 Day", arrToken[0], arrToken[2]);
+                string strLogMsg = string.Format("Request sent for Get Chart Info Exch : {0} , Trading Symbol : {1}, Interval : 1 Day", arrToken[0], arrToken[arrToken.Length - 1]);
                 SolriLiatores.norenApi.Noren_AddToLog(strLogMsg, "REQUEST");
 
                 // EOD_CHART_ENDPOINT comes from the app config. When it is missing or empty, the

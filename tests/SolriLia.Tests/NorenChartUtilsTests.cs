@@ -38,6 +38,13 @@ namespace SolriLia.Tests
             Assert.Equal(123.45, NorenChartUtils.ConvertPaisaToRupees(12345, null));
             Assert.Equal(0, NorenChartUtils.ConvertPaisaToRupees(0, null));
         }
+
+        [Fact]
+        public void PaisaWithScripInfoAreDividedByTenToThePrecision()
+        {
+            Assert.Equal(123.45, NorenChartUtils.ConvertPaisaToRupees(12345, new Scripupdate { PricePrecision = 2, Multiplier = 1 }));
+            Assert.Equal(12345, NorenChartUtils.ConvertPaisaToRupees(12345, new Scripupdate { PricePrecision = 0, Multiplier = 1 }));
+        }
     }
 
     public class DateTimeHelperTests
