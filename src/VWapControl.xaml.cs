@@ -94,6 +94,7 @@ namespace SolriLia
         /// </summary>
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            viewModel.SetUpdateTimer(true);
             SolriLiatores.directory = Path.Combine(SolriLiatores.uftActions.GetApplicationAppDataPath(), "VWapPlugin");
 
             SolriLiatores.path = Path.Combine(SolriLiatores.directory, NorenChartConstants.UFT_FILE_PLUGIN_LAYOUTS);
@@ -145,6 +146,7 @@ namespace SolriLia
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
+            viewModel.SetUpdateTimer(false);
             try
             {
                 // Skips saving when no layout was restored on load. A failed save shows an error

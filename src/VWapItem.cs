@@ -33,10 +33,9 @@ namespace SolriLia
             try
             {
                 DateTime dt = NorenChartUtils.GetDate((long)timepriceParams.EvleriaTimeStamp);
-                // Splits the culture-formatted date/time on whitespace. Index 0 becomes Date and
-                // index 1 becomes Time, so the split depends on the current culture's
-                // DateTime.ToString layout.
-                string[] sArray = dt.ToString().Split();
+                // Splits the culture-formatted date/time at its first whitespace. Index 0 becomes
+                // Date and index 1, the rest, becomes Time, so a 12-hour clock keeps its AM/PM.
+                string[] sArray = dt.ToString().Split((char[])null, 2);
 
                 // Server prices arrive as scaled integers. With no scrip the divisor is 100, so a
                 // raw 250075 becomes 2500.75. Otherwise the divisor is PricePrecision times

@@ -13,7 +13,7 @@ namespace SolriLia
 {
     /// <summary>
     /// Loads VWAP bars for the selected scrip from today's midnight. A timer then requests newer
-    /// bars every minute at the interval last sent.
+    /// bars every minute at the interval last sent, while the view is loaded.
     /// </summary>
     public class VWapViewModel : ObservableObject
     {
@@ -79,7 +79,8 @@ namespace SolriLia
             try
             {
                 // Drops any partial batch from a previous tick that never received its
-                // end-of-response.
+                // end-of-response, and its timestamps, so the new request can bring it again.
+                DatesList.RemoveAll(d => tempListdata.Exists(item => item.Timestamp == NorenChartUtils.GetDate((long)d)));
                 tempListdata?.Clear();
                 if (VWapList != null && VWapList.Count > 0)
                 {
@@ -106,6 +107,18 @@ namespace SolriLia
         {
             VwapUpdateTimer.Stop();
             VwapUpdateTimer = null;
+        }
+
+        /// <summary>
+        /// The refresh runs only while the view is loaded: unloading stops it, and loading again
+        /// starts it once a symbol has been requested.
+        /// </summary>
+        public void SetUpdateTimer(bool bRun)
+        {
+            if (bRun && !string.IsNullOrEmpty(Symbol))
+                VwapUpdateTimer.Start();
+            else
+                VwapUpdateTimer.Stop();
         }
         private string p_SelectedExch;
 
@@ -315,7 +328,7 @@ namespace SolriLia
                         if (!string.IsNullOrEmpty(echoback) && echoback != "TRUE")
                         {
                             var arr = Symbol.Split('|');
-                            string _msg = string.Format("Response Recieved for Get VWap Info : Exch : {0}, Trading Symbol : {1}, Total Data Recieved : {2}", arr[0], arr[2],
+                            string _msg = string.Format("Response Recieved for Get VWap Info : Exch : {0}, Trading Symbol : {1}, Total Data Recieved : {2}", arr[0], arr[arr.Length - 1],
                                 OneMinVWapList.Count);
                             SolriLiatores.norenApi.Noren_AddToLog(_msg, "REQUEST");
                         }
@@ -401,7 +414,7 @@ namespace SolriLia
             try
             {
                 arr = sym.Split('|');
-                SelectedSymbol = arr[0] + "  " + arr[2];
+                SelectedSymbol = arr[0] + "  " + arr[arr.Length - 1];
 
             }
             catch { }
@@ -421,7 +434,7 @@ namespace SolriLia
 
             // Only a well-formed key with three parts syncs the exchange combo and the search box
             // to the symbol.
-            if (arr.Length > 2)
+            if (arr?.Length > 2)
             {
                 SelectedExch = arr[0];
                 _targetWin.ScripSearchBox.SetExchTrdSym(arr[0], arr[1], true);

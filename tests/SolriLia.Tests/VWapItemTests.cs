@@ -40,5 +40,19 @@ namespace SolriLia.Tests
             Assert.Equal("25,007.50", row.OpenRateStr);
             Assert.Equal("25,012.50", row.VwapValueStr);
         }
+
+        [Fact]
+        public void AfternoonRowKeepsTheTwelveHourDesignator()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            TimepriceParams bar = Bar();
+            bar.EvleriaTimeStamp += 6 * 3600;
+
+            var row = new VWapItem(bar, null);
+
+            Assert.Equal("12/14/2025", row.Date);
+            Assert.Equal(new System.DateTime(2025, 12, 14, 15, 15, 0).ToLongTimeString(), row.Time);
+            Assert.EndsWith("PM", row.Time);
+        }
     }
 }
