@@ -2,7 +2,6 @@ using System;
 using DevExpress.Xpf.Charts;
 using System.Collections.ObjectModel;
 using System.Windows;
-using DevExpress.Xpf.Charts;
 using System.ComponentModel;
 using System.Collections.Generic;
 using NorenPlugin;
@@ -528,7 +527,7 @@ namespace SolriLia
                 try
                 {
                     ChartDataResponse Response = (ChartDataResponse)ListResponse;
-                    if (Response != null && Response != null)
+                    if (Response != null)
                     {
 
                         OneDayChart.Clear();
@@ -685,7 +684,7 @@ namespace SolriLia
             
             try
             {
-                int chartDuration = SelectedInterval.MeasureUnitMultiplier; ;
+                int chartDuration = SelectedInterval.MeasureUnitMultiplier;
                 if (SelectedInterval.MeasureUnit == DateTimeMeasureUnit.Hour)
                     chartDuration *= 60;
                 if (IsSubscribe)
@@ -733,16 +732,16 @@ namespace SolriLia
                 ChartData tag = (ChartData)crosshairLegendElement.SeriesPoint.Tag;
                 if (tag != null)
                 {
-                    Color greenPriceColor;
+                    Color priceColor;
                     if (tag.Close >= tag.Open)
-                        greenPriceColor = Colors.DarkGreen;
+                        priceColor = Colors.DarkGreen;
                     else
-                        greenPriceColor = Colors.Red;
+                        priceColor = Colors.Red;
                     // The alpha is forced to fully opaque so the legend text is never drawn
                     // translucent.
-                    greenPriceColor.A = 255;
+                    priceColor.A = 255;
 
-                    crosshairLegendElement.Foreground = new SolidColorBrush(greenPriceColor);
+                    crosshairLegendElement.Foreground = new SolidColorBrush(priceColor);
                 }
             }
         }
