@@ -191,11 +191,11 @@ namespace SolriLia
         {
             if (this.Close >= this.Open)
             {
-                this.VolumeColor = Color.FromArgb((byte)127, (byte)80, (byte)205, (byte)80);
+                this.VolumeColor = Color.FromArgb(127, 80, 205, 80);
             }
             else
             {
-                this.VolumeColor = Color.FromArgb((byte)127, (byte)255, (byte)0, (byte)0);
+                this.VolumeColor = Color.FromArgb(127, 255, 0, 0);
             }
         }
     }

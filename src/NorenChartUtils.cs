@@ -72,7 +72,7 @@ namespace SolriLia
                 strDate = TimeZoneInfo.ConvertTimeFromUtc(NorenChartUtils.FromUnixTime(lValue), INDIAN_ZONE);
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -88,20 +88,19 @@ namespace SolriLia
         public static double ConvertPaisaToRupees(long lPrice, OmsProtos.Scripupdate scripInfo)
         {
             double dPrecision = 100;
-            double dMulipier = 1;
+            double dMultiplier = 1;
             int iFmtPrecision = 2;
 
             if (lPrice == 0) return 0;
             if (null != scripInfo)
             {
                 dPrecision = Math.Pow(10, scripInfo.PricePrecision);
-                dMulipier = scripInfo.Multiplier;
-                double dPriceMultipler = scripInfo.PriceMultiplier;
+                dMultiplier = scripInfo.Multiplier;
 
                 iFmtPrecision = scripInfo.PricePrecision;
             }
 
-            return decimal.ToDouble(Math.Round(Convert.ToDecimal(lPrice / (dPrecision * dMulipier)), iFmtPrecision));
+            return decimal.ToDouble(Math.Round(Convert.ToDecimal(lPrice / (dPrecision * dMultiplier)), iFmtPrecision));
 
 
         }
