@@ -103,21 +103,21 @@ namespace SolriLia
             {
                 if (Directory.Exists(SolriLiatores.directory))
                 {
-                    XDocument file1 = new XDocument();
+                    XDocument layoutFile = new XDocument();
                     if (!File.Exists(SolriLiatores.path))
                     {
-                        file1.Add(new XElement("Plugins"));
-                        file1.Save(SolriLiatores.path);
+                        layoutFile.Add(new XElement("Plugins"));
+                        layoutFile.Save(SolriLiatores.path);
                     }
                 }
                 else
                 {
                     Directory.CreateDirectory(SolriLiatores.directory);
-                    XDocument file1 = new XDocument();
+                    XDocument layoutFile = new XDocument();
                     if (!File.Exists(SolriLiatores.path))
                     {
-                        file1.Add(new XElement("Plugins"));
-                        file1.Save(SolriLiatores.path);
+                        layoutFile.Add(new XElement("Plugins"));
+                        layoutFile.Save(SolriLiatores.path);
                     }
                 }
                 this.vwapGrid.RestoreLayoutFromXml(SolriLiatores.path);
@@ -135,9 +135,9 @@ namespace SolriLia
                 }
                 if (!File.Exists(SolriLiatores.path))
                 {
-                    XDocument file1 = new XDocument();
-                    file1.Add(new XElement("Plugins"));
-                    file1.Save(SolriLiatores.path);
+                    XDocument layoutFile = new XDocument();
+                    layoutFile.Add(new XElement("Plugins"));
+                    layoutFile.Save(SolriLiatores.path);
                     this.vwapGrid.RestoreLayoutFromXml(SolriLiatores.path);
                     viewModel.IsLayoutsaved = true;
                 }
@@ -157,7 +157,7 @@ namespace SolriLia
                 this.vwapGrid.SaveLayoutToXml(SolriLiatores.path);
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
                 SolriLiatores.uftActions.ShowMessageBox(null, "VWap Plugin", "Layout Save Operation Failed", NorenPlugin.ApiConstants.IconType.Error);

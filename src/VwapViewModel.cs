@@ -120,25 +120,25 @@ namespace SolriLia
             else
                 VwapUpdateTimer.Stop();
         }
-        private string p_SelectedExch;
+        private string _selectedExch;
 
         public string SelectedExch
         {
             get
             {
-                return p_SelectedExch;
+                return _selectedExch;
             }
             set
             {
-                if (string.Equals(p_SelectedExch, value, StringComparison.Ordinal))
+                if (string.Equals(_selectedExch, value, StringComparison.Ordinal))
                     return;
-                p_SelectedExch = value;
+                _selectedExch = value;
                 this.OnPropertyChanged("SelectedExch");
                 // Any non-empty exchange change clears the search and all loaded bars, so the
                 // shown data never mixes exchanges.
-                if (!string.IsNullOrEmpty(p_SelectedExch))
+                if (!string.IsNullOrEmpty(_selectedExch))
                 {
-                    _targetWin?.ScripSearchBox?.SetExchToLookUp(p_SelectedExch);
+                    _targetWin?.ScripSearchBox?.SetExchToLookUp(_selectedExch);
                     _targetWin?.ScripSearchBox.ClearSeacrh();
                     OneMinVWapList.Clear();
                     DatesList.Clear();
