@@ -37,7 +37,7 @@ namespace SolriLia
         public string ShrtctTrgtClass { get; set; }
         public string PluggerCaption
         {
-            get { return string.Format("Chart"); }
+            get { return "Chart"; }
         }
 
         public IUFTActions uftActions { get; set; }
@@ -75,31 +75,31 @@ namespace SolriLia
                 string Caption;
                 args.TryGetValue("Symbol", out string sSymbol);
                 string[] sArrayToken = sSymbol.Split('|');
-                EvleriaChartControl Temp = null;
+                EvleriaChartControl chart = null;
                 if (chartsInst.Count > 0)
                 {
-                    Temp = (EvleriaChartControl)chartsInst.Pop();
-                    Caption = "C" + Temp.iChartId.ToString() + "_" + sArrayToken[0] + "-" + sArrayToken[sArrayToken.Length - 1];
-                    Temp.Caption = Caption;
+                    chart = (EvleriaChartControl)chartsInst.Pop();
+                    Caption = "C" + chart.iChartId.ToString() + "_" + sArrayToken[0] + "-" + sArrayToken[sArrayToken.Length - 1];
+                    chart.Caption = Caption;
                 }
                 else
                 {
                     Caption = "C" + iChartCount.ToString() + "_" + sArrayToken[0] + "-" + sArrayToken[sArrayToken.Length - 1];
-                    Temp = new EvleriaChartControl();
-                    Temp.iChartId = iChartCount;
-                    Temp.Caption = Caption;
-                    Temp.WinCaption = Caption;
+                    chart = new EvleriaChartControl();
+                    chart.iChartId = iChartCount;
+                    chart.Caption = Caption;
+                    chart.WinCaption = Caption;
                     // The serialization IDs include the chart count, so each window's saved layout
                     // stays separate. Reused controls keep the IDs they were given.
-                    DevExpress.Xpf.Core.Serialization.DXSerializer.SetSerializationID(Temp, "DP_CHARTPLG" + iChartCount.ToString());
-                    DevExpress.Xpf.Core.Serialization.DXSerializer.SetSerializationID(Temp.chartBarMgr, "BAR_CHARTPLG" + iChartCount.ToString());
-                    DevExpress.Xpf.Core.Serialization.DXSerializer.SetSerializationID(Temp.chartControl, "CHART_CHARTPLG" + iChartCount.ToString());
+                    DevExpress.Xpf.Core.Serialization.DXSerializer.SetSerializationID(chart, "DP_CHARTPLG" + iChartCount.ToString());
+                    DevExpress.Xpf.Core.Serialization.DXSerializer.SetSerializationID(chart.chartBarMgr, "BAR_CHARTPLG" + iChartCount.ToString());
+                    DevExpress.Xpf.Core.Serialization.DXSerializer.SetSerializationID(chart.chartControl, "CHART_CHARTPLG" + iChartCount.ToString());
                     iChartCount++;
                 }
                 
-                Temp.SetSymbol(sSymbol);
+                chart.SetSymbol(sSymbol);
                 
-                return Temp;
+                return chart;
             }
             catch (Exception ex)
             {

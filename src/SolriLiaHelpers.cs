@@ -96,14 +96,14 @@ namespace SolriLia
 
             if (string.IsNullOrEmpty(strExch) || string.IsNullOrEmpty(strToken)) { return; }
 
-            GetScripInfo GetScripinfo = new GetScripInfo();
-            GetScripinfo.ExchSeg = strExch;
-            GetScripinfo.Token = strToken;
+            GetScripInfo scripInfoReq = new GetScripInfo();
+            scripInfoReq.ExchSeg = strExch;
+            scripInfoReq.Token = strToken;
 
             byte[] barr;
 
             string strLogMsg = "Get Scrips Info : " + strExch + "|" + strToken;
-            barr = NorenChartUtils.ProtoSerialize(GetScripinfo);
+            barr = NorenChartUtils.ProtoSerialize(scripInfoReq);
 
             byte[] barrecho = strEchBack != null ? System.Text.Encoding.ASCII.GetBytes(strEchBack) : null;
             SolriLiatores.norenApi.NorenApi_RegisterRequest("smGtInf", new NorenApiResponse<Scripdetails>(onResponseFunc), SolriLiatores.norenApi.GetRequestEndPoint());
